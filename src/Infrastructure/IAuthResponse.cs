@@ -1,0 +1,9 @@
+using System;
+
+namespace SYSATIX.AUTH.Core.Infrastructure
+{
+    public interface IAuthResponse : IRefreshTokenResponse
+    {
+        String Token { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace SYSATIX.AUTH.Core.Infrastructure
+{
+    public interface IDevice
+    {
+        string DeviceID { get; set; }
+    }
+}
