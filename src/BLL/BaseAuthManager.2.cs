@@ -14,7 +14,7 @@ using Fare;
 namespace SYSATIX.AUTH.Core.BLL
 {
     public abstract class BaseAuthManager<T, Z, Y> where T : class, IWithLoginData<Y>, IWithPreferredCulture, new()
-    where Y : ILoginData where Z : T
+    where Y : class, ILoginData where Z : T
     {
         protected IRepository _repository;
         private string _crossPwd;
@@ -98,7 +98,7 @@ namespace SYSATIX.AUTH.Core.BLL
             {
                 if (!user.LoginData.ConfirmedOn.HasValue)
                 {
-                    _iAuthExceptionManager.UserNotConfirmedException();
+                    throw _iAuthExceptionManager.UserNotConfirmedException;
                 }
             }
 
@@ -128,7 +128,7 @@ namespace SYSATIX.AUTH.Core.BLL
             username = username.Trim().ToLower();
             if (UsernameInUse(username))
             {
-                _iAuthExceptionManager.UsernameInUseException();
+                throw _iAuthExceptionManager.UsernameInUseException;
             }
 
             var container = CreateDefaultLoginDataContainer();
@@ -256,8 +256,7 @@ namespace SYSATIX.AUTH.Core.BLL
             if (container == null || string.IsNullOrWhiteSpace(confirmationCode)
                 || !String.Equals(container.ConfirmationCode, confirmationCode, StringComparison.Ordinal))
             {
-                _iAuthExceptionManager.InvalidConfirmationCodeException();
-                throw new InvalidConfirmationCodeException();
+                throw _iAuthExceptionManager.InvalidConfirmationCodeException;
             }
 
             container.ConfirmedOn = DateTime.Now;
@@ -303,7 +302,7 @@ namespace SYSATIX.AUTH.Core.BLL
             else
             {
                 string code = "";
-                if (_codeGenerationMode == CodeGenerationMode.DigitOnly)
+                if (_codeGenerationMode == CodeGenerationMode.OnlyDigit)
                 {
                     code = CodeGenerator.Generate(6, 6, false, false, true);
                 }
@@ -346,12 +345,12 @@ namespace SYSATIX.AUTH.Core.BLL
             }
             if (string.IsNullOrEmpty(password))
             {
-                _iAuthExceptionManager.PasswordValidationException();
+                throw _iAuthExceptionManager.PasswordValidationException;
             }
 
             if (!string.IsNullOrEmpty(_passwordValidationRegex) && !Regex.IsMatch(password, _passwordValidationRegex))
             {
-                _iAuthExceptionManager.PasswordValidationException();
+                throw _iAuthExceptionManager.PasswordValidationException;
             }
         }
     }

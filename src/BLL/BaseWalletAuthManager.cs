@@ -14,7 +14,7 @@ namespace SYSATIX.AUTH.Core.BLL
     /// Wallet sign-in manager: users are found by wallet address and prove ownership by signing a
     /// text that contains their current one-time code.
     /// </summary>
-    public abstract class BaseWalletAuthManager<T, Z, Y> : BaseAuthManager<T, Z, Y> where T : class, IWithPreferredCulture, IWithLoginData<Y>, new() where Z : T where Y : ILoginWalletData
+    public abstract class BaseWalletAuthManager<T, Z, Y> : BaseAuthManager<T, Z, Y> where T : class, IWithPreferredCulture, IWithLoginData<Y>, new() where Z : T where Y : class, ILoginWalletData
     {
         public IWalletAuthExceptionManager _iWalletAuthExceptionManager;
 
