@@ -55,7 +55,7 @@ namespace DAL.Infrastructure
         public IQueryable<T> Where<T>(Expression<Func<T, bool>> predicate) where T : class, ISimpleEntity
         {
             var match = predicate.Compile();
-            return All<T>().AsEnumerable().Where(entity => Matches(match, entity)).ToList().AsQueryable();
+            return _entities.Values.OfType<T>().Where(entity => Matches(match, entity)).ToList().AsQueryable();
         }
 
         public T GetById<T>(Guid identifier) where T : class, ISimpleEntity
