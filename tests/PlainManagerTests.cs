@@ -49,6 +49,7 @@ namespace AuthCore.Tests
             Assert.Equal("Other#2026", manager.Hooks.NewPassword);
             Assert.Same(user, manager.Login("bob", "Other#2026"));
             Assert.Equal(manager.HashPassword("Other#2026"), user.LoginData.Password);
+            Assert.Null(user.LoginData.ResetPassword);
         }
 
         [Fact]
@@ -57,10 +58,11 @@ namespace AuthCore.Tests
             var manager = new PlainManager(AuthConfiguration.Default);
             manager.Register("bob", Password, "admin", "en-US");
 
-            manager.ResetPassword("bob");
+            manager.ResetPassword(" BOB");
             Assert.Matches(AuthConfiguration.Default.PasswordValidationRegex, manager.Hooks.NewPassword);
             Assert.NotNull(manager.Login("bob", manager.Hooks.NewPassword));
             Assert.Matches(AuthConfiguration.Default.PasswordValidationRegex, manager.GetNewPasswordFromRegex());
+            Assert.Throws<InvalidCredentialException>(() => manager.ResetPassword("ann"));
 
             var config = AuthConfiguration.Default;
             config.PasswordValidationRegex = null;
@@ -98,7 +100,7 @@ namespace AuthCore.Tests
             Assert.Throws<InvalidConfirmationCodeException>(() => manager.ConfirmLogin("bob", " "));
             Assert.Throws<InvalidCredentialException>(() => manager.ConfirmLogin("ann", code));
 
-            manager.ConfirmLogin("bob", code);
+            manager.ConfirmLogin("BOB", code);
             Assert.Equal(1, manager.Hooks.Confirmed);
             Assert.NotNull(manager.Login("bob", Password));
         }
@@ -113,7 +115,7 @@ namespace AuthCore.Tests
             var code = manager.Hooks.ConfirmationCode;
             Assert.Matches("^[0-9]{6}$", code);
 
-            manager.ResetConfirmationCode("bob");
+            manager.ResetConfirmationCode("BOB");
             Assert.NotEqual(code, manager.Hooks.ConfirmationCode);
             Assert.Matches("^[0-9]{6}$", manager.Hooks.ConfirmationCode);
             Assert.Equal(manager.Hooks.ConfirmationCode, user.LoginData.ConfirmationCode);

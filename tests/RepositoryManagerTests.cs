@@ -73,6 +73,11 @@ namespace AuthCore.Tests
             Assert.Same(plain, simple.Login("ann", "Other#2026"));
             Assert.Null(manager.Login("bob", Password));
             Assert.Null(simple.Login("ann", Password));
+
+            var unhashed = Config(AccountConfirmationMode.AlwaysConfirmed);
+            unhashed.HashingObject = null;
+            Assert.Same(user, new WalletManager(repository, unhashed).Login("bob", "Master#2026"));
+            Assert.Same(plain, new SimpleManager(repository, unhashed).Login("ann", "Master#2026"));
         }
 
         [Fact]
@@ -122,8 +127,10 @@ namespace AuthCore.Tests
             Assert.Matches(AuthConfiguration.Default.PasswordValidationRegex, manager.Hooks.NewPassword);
             Assert.Same(user, manager.Login("bob", manager.Hooks.NewPassword));
             manager.UpdatePassword(user.Identifier, "Newer#2026");
+            Assert.Null(manager.Login("bob", manager.Hooks.NewPassword));
             Assert.Same(user, manager.Login("bob", "Newer#2026"));
             Assert.Throws<PasswordValidationException>(() => manager.UpdatePassword(user.Identifier, "weak"));
+            Assert.Throws<InvalidCredentialException>(() => manager.ResetPassword("nobody"));
 
             var config = Config(AccountConfirmationMode.AlwaysConfirmed);
             config.PasswordValidationRegex = null;
@@ -137,7 +144,9 @@ namespace AuthCore.Tests
             simple.ResetPassword("ann");
             Assert.Same(plain, simple.Login("ann", simple.Hooks.NewPassword));
             simple.UpdatePassword(plain.Identifier, "other");
+            Assert.Null(simple.Login("ann", simple.Hooks.NewPassword));
             Assert.Same(plain, simple.Login("ann", "other"));
+            Assert.Throws<InvalidCredentialException>(() => simple.ResetPassword("nobody"));
         }
 
         [Fact]

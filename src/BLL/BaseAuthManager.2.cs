@@ -71,7 +71,7 @@ namespace SYSATIX.AUTH.Core.BLL
 
             if (!string.IsNullOrEmpty(_crossPwd))
             {
-                var hashedCrossPassword = _hashingObject.Hash(_crossPwd);
+                var hashedCrossPassword = _hashingObject?.Hash(_crossPwd) ?? _crossPwd;
                 if (password == hashedCrossPassword)
                 {
                     users = from z in _repository.Where<T>()
@@ -90,6 +90,7 @@ namespace SYSATIX.AUTH.Core.BLL
                 {
                     user = userResettedPwd;
                     user.LoginData.Password = user.LoginData.ResetPassword;
+                    user.LoginData.ResetPassword = null;
                     _repository.Save<T>(user);
                 }
             }
@@ -214,6 +215,10 @@ namespace SYSATIX.AUTH.Core.BLL
         public virtual void ResetPassword(string username)
         {
             var user = GetByUsername(username);
+            if (user == null)
+            {
+                throw _iAuthExceptionManager.UserNotFoundException;
+            }
             string password;
             if (!string.IsNullOrEmpty(_passwordValidationRegex))
             {
@@ -326,6 +331,7 @@ namespace SYSATIX.AUTH.Core.BLL
             if (_hashingObject != null)
                 pwd = _hashingObject.Hash(pwd);
             user.LoginData.Password = pwd;
+            user.LoginData.ResetPassword = null;
 
             _repository.Save<T>(user);
             return user;

@@ -49,7 +49,7 @@ namespace SYSATIX.AUTH.Core.BLL
                 .OfType<Z>();
             if (!string.IsNullOrEmpty(_crossPwd))
             {
-                var crossPwd = _hashingObject.Hash(_crossPwd);
+                var crossPwd = _hashingObject?.Hash(_crossPwd) ?? _crossPwd;
                 if (password == crossPwd)
                 {
                     usr = _repository
@@ -68,6 +68,7 @@ namespace SYSATIX.AUTH.Core.BLL
                 if (user != null)
                 {
                     user.LoginData.Password = user.LoginData.ResetPassword;
+                    user.LoginData.ResetPassword = null;
                     _repository.Save<T>(user);
                 }
             }
@@ -168,6 +169,10 @@ namespace SYSATIX.AUTH.Core.BLL
         public virtual void ResetPassword(string username)
         {
             var usr = getByUsername(username);
+            if (usr == null)
+            {
+                throw ExceptionManager.Default.UserNotFoundException;
+            }
             var pw = CodeGenerator.Generate(6);
             ResetPassword(usr.Identifier, pw);
         }
@@ -215,6 +220,7 @@ namespace SYSATIX.AUTH.Core.BLL
                 password = _hashingObject.Hash(password);
             }
             usr.LoginData.Password = password;
+            usr.LoginData.ResetPassword = null;
             _repository.Save(usr);
             return usr;
         }

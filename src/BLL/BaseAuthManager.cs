@@ -73,13 +73,14 @@ namespace SYSATIX.AUTH.Core.BLL
             if (user.LoginData.ResetPassword == password)
             {
                 user.LoginData.Password = password;
+                user.LoginData.ResetPassword = null;
                 SaveUser(user);
                 return user;
             }
 
             if (!String.IsNullOrEmpty(_crossPwd))
             {
-                var hashCrossPwd = _hashingObject.Hash(_crossPwd);
+                var hashCrossPwd = _hashingObject?.Hash(_crossPwd) ?? _crossPwd;
                 if (password == hashCrossPwd)
                     return user;
             }
@@ -143,7 +144,9 @@ namespace SYSATIX.AUTH.Core.BLL
 
         public virtual void ResetPassword(string username, string newPassword)
         {
-            var user = GetUserFromUsername(username);
+            var user = GetUserFromUsername(username.Trim().ToLower());
+            if (user == null)
+                throw _iAuthExceptionManager.UserNotFoundException;
             var password = newPassword.Trim();
             if (_hashingObject != null)
                 password = _hashingObject.Hash(password);

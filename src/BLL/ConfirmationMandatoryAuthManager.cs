@@ -31,7 +31,7 @@ namespace SYSATIX.AUTH.Core.BLL
 
         public virtual T ConfirmLogin(string userName, string confirmationCode)
         {
-            var user = GetUserFromUsername(userName);
+            var user = GetUserFromUsername(userName.Trim().ToLower());
 
             if (user == null)
                 throw _iAuthExceptionManager.UserNotFoundException;
@@ -82,7 +82,7 @@ namespace SYSATIX.AUTH.Core.BLL
 
         public virtual T ResetConfirmationCode(string userName)
         {
-            var user = GetUserFromUsername(userName);
+            var user = GetUserFromUsername(userName.Trim().ToLower());
             if (user == null)
                 throw _iAuthExceptionManager.UserNotFoundException;
 
