@@ -317,7 +317,7 @@ namespace SYSATIX.AUTH.Core.BLL
                 }
                 if (_codeGenerationMode == CodeGenerationMode.DigitAndSpecialChar)
                 {
-                    code = CodeGenerator.Generate(6, true, false);
+                    code = CodeGenerator.Generate(6, true, true);
                 }
                 return code;
             }

@@ -68,7 +68,7 @@ namespace SYSATIX.AUTH.Core.BLL
 
         public virtual string GetSignatureMessage(string hostname, string resource, string address, string nonce)
         {
-            return $"{hostname} wants you to sign in with your Ethereum account:\n ${address}\nI hereby accept the Terms of Service.URI: {resource}\nVersion: 1\nNonce: {nonce}";
+            return $"{hostname} wants you to sign in with your Ethereum account:\n {address}\nI hereby accept the Terms of Service.\nURI: {resource}\nVersion: 1\nNonce: {nonce}";
         }
 
         public virtual bool ExistingAddress(string address)

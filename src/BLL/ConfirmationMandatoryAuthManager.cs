@@ -115,7 +115,7 @@ namespace SYSATIX.AUTH.Core.BLL
                 if (_codeGenerationMode == CodeGenerationMode.DigitAndChar)
                     confirmationCode = CodeGenerator.Generate(6, true, false);
                 if (_codeGenerationMode == CodeGenerationMode.DigitAndSpecialChar)
-                    confirmationCode = CodeGenerator.Generate(6, true, false);
+                    confirmationCode = CodeGenerator.Generate(6, true, true);
 
                 return confirmationCode;
             }
