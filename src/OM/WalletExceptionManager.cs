@@ -5,12 +5,12 @@ namespace SYSATIX.AUTH.Core.OM
 {
     public class WalletExceptionManager: ExceptionManager, IWalletAuthExceptionManager
     {
-        public static WalletExceptionManager Default
+        public static new WalletExceptionManager Default
         {
             get { return new WalletExceptionManager(); }
         }
 
-        public new void AddressInUseException()
+        public void AddressInUseException()
         {
             throw new AddressInUseException("Address in use");
         }
