@@ -203,8 +203,8 @@ namespace SYSATIX.AUTH.Core.BLL
 
         public T GetByUsername(string username)
         {
-            var usernametrim = username.Trim().ToLower();
-            return _repository.Where<T>(z => z.LoginData.Username == usernametrim).SingleOrDefault();
+            var usernameTrim = username.Trim().ToLower();
+            return _repository.Where<T>(z => z.LoginData.Username == usernameTrim).SingleOrDefault();
         }
 
         public T GetByID(Guid identifier)

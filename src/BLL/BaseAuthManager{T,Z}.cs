@@ -85,18 +85,18 @@ namespace SYSATIX.AUTH.Core.BLL
 
         public virtual T CreateDefaultLoginDataContainer()
         {
-            var l = (Z)Activator.CreateInstance(typeof(Z));
-            if (l.LoginData == null)
+            var container = (Z)Activator.CreateInstance(typeof(Z));
+            if (container.LoginData == null)
             {
                 throw new Exception("Generic type Z must have a constructor that initialize LoginData");
             }
-            if (String.IsNullOrEmpty(l.LoginData.Role))
+            if (String.IsNullOrEmpty(container.LoginData.Role))
             {
 
                 throw new Exception("Generic type Z must set LoginData.Role");
             }
-            l.Identifier = System.Guid.NewGuid();
-            return (T)l;
+            container.Identifier = Guid.NewGuid();
+            return container;
         }
 
         public virtual T Register(string username, string password)

@@ -60,10 +60,10 @@ namespace SYSATIX.AUTH.Core.BLL
 
         public virtual T GetByPublicAddress(string address)
         {
-            var params1 = AddressCleanup(address);
+            var addressCleaned = AddressCleanup(address);
             // Both sides are lowercased, so stored casing does not matter. SingleOrDefault gives
             // null for no match and throws if two users share an address.
-            return _repository.Where<T>(z => z.LoginData.PublicAddress.ToLower() == params1).SingleOrDefault();
+            return _repository.Where<T>(z => z.LoginData.PublicAddress.ToLower() == addressCleaned).SingleOrDefault();
         }
 
         public virtual string GetSignatureMessage(string hostname, string resource, string address, string nonce)
@@ -85,16 +85,16 @@ namespace SYSATIX.AUTH.Core.BLL
             }
 
             var nonce = GenerateNonce();
-            var r = CreateDefaultLoginDataContainer();
+            var user = CreateDefaultLoginDataContainer();
             // The address is stored trimmed and lowercased.
-            r.LoginData.PublicAddress = addressCleaned;
-            r.LoginData.Nonce = nonce;
+            user.LoginData.PublicAddress = addressCleaned;
+            user.LoginData.Nonce = nonce;
 
-            _repository.Save(r);
+            _repository.Save(user);
 
-            NotifyUserCreated((Z)r);
+            NotifyUserCreated((Z)user);
 
-            return r;
+            return user;
         }
 
         public virtual bool IsAValidSignedMessageForUserAddress(string address, string message, string signedMessage)

@@ -55,11 +55,11 @@ namespace SYSATIX.AUTH.Core.BLL
 
         public static long GetTokenExpirationTime(string accessToken)
         {
-            var _authClaims = new JwtSecurityTokenHandler()
+            var authClaims = new JwtSecurityTokenHandler()
                 .ReadJwtToken(accessToken)
                 .Claims;
 
-            var expirationToken = _authClaims
+            var expirationToken = authClaims
                 .First(claim => claim.Type.Equals(EXP_CLAIM))
                 .Value;
 
