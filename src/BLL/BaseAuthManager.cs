@@ -184,9 +184,7 @@ namespace SYSATIX.AUTH.Core.BLL
 
         protected string XegerGenerator(string regex)
         {
-            Xeger xg = new Xeger(regex);
-            string result = xg.Generate();
-            return result;
+            return new Xeger(regex).Generate();
         }
 
         private void ValidatePassword(string password)

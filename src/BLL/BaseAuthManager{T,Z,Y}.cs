@@ -339,8 +339,7 @@ namespace SYSATIX.AUTH.Core.BLL
 
         private string XegerGenerator(string regex)
         {
-            var generator = new Xeger(regex);
-            return generator.Generate();
+            return new Xeger(regex).Generate();
         }
 
         private void CheckPassword(string password)

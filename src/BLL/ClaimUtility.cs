@@ -72,7 +72,7 @@ namespace SYSATIX.AUTH.Core.BLL
 
             DateTime tokenExpDate = DateTimeOffset.FromUnixTimeSeconds(expirationToken).UtcDateTime;
 
-            DateTime actual = DateTime.UtcNow.ToUniversalTime();
+            DateTime actual = DateTime.UtcNow;
 
             return tokenExpDate >= actual;
         }

@@ -24,7 +24,7 @@ namespace SYSATIX.AUTH.Core.OM
 
         #endregion
         
-        #region Poperties
+        #region Properties
 
         public string CrossPwd { get; set; }
         public IHashingObject HashingObject { get; set; }
